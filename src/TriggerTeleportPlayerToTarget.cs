@@ -3,8 +3,6 @@ using System;
 using MelonLoader;
 using System.Collections.Generic;
 using UnityEngine;
-using StressLevelZero.Interaction;
-using StressLevelZero.Props.Weapons;
 using StressLevelZero.Rig;
 using Object = UnityEngine.Object;
 using StressLevelZero.VRMK;

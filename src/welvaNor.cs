@@ -2,12 +2,12 @@ using MelonLoader;
 using ModThatIsNotMod.MonoBehaviours;
 using System;
 using UnityEngine;
-using StressLevelZero.Interaction;
-using StressLevelZero.Props.Weapons;
 using StressLevelZero.VRMK;
 using StressLevelZero.Rig;
 using Object = UnityEngine.Object;
 using ModThatIsNotMod;
+
+[assembly: MelonInfo(typeof(welvaNor.welvaNor), welvaNor.BuildInfo.Name, welvaNor.BuildInfo.Version, welvaNor.BuildInfo.Author, welvaNor.BuildInfo.DownloadLink)]
 
 namespace welvaNor
 {
