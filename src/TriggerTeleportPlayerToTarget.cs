@@ -33,8 +33,8 @@ namespace welvaNor
         public int triggerCategoryGridInt = 0;
         public bool uniqueActivatorOnly = false;
         /// <summary>
-        /// Set true by an entry or exit from a collider named Inventory, Feet or Knee, and cleared
-        /// only in TriggerReset, so it can stay true after the player leaves.
+        /// Set on each entry or exit from the collider at hand: true when it is named Inventory,
+        /// Feet or Knee.
         /// </summary>
         bool playerIsCollider = false;
 
@@ -151,8 +151,7 @@ namespace welvaNor
 
             // A match is made by object name only, so any collider named Inventory, Feet or Knee
             // counts as the player.
-            if (collidedWithTriggerObj.name == "Inventory" || collidedWithTriggerObj.name == "Feet" || collidedWithTriggerObj.name == "Knee")
-                playerIsCollider = true;
+            playerIsCollider = collidedWithTriggerObj.name == "Inventory" || collidedWithTriggerObj.name == "Feet" || collidedWithTriggerObj.name == "Knee";
 
             if (layer == "FeetOnly" || layer == "HandOnly")
                 playerOnlyAllowed = true;
@@ -169,6 +168,15 @@ namespace welvaNor
             if (enemyOnlyAllowed == true && playerIsCollider == true)
             {
                 return;
+            }
+
+            if (uniqueActivatorOnly == true && uniqueActivatorObj != null)
+            {
+                if (uniqueActivatorObj.name != collidedWithTriggerObj.name)
+                {
+                    TriggerTeleportPlayerToTarget.MapLogger.Log("An object: " + collidedWithTriggerObj.name + " attempted to activate a unique-activator-only trigger: " + this.gameObject.name);
+                    return;
+                }
             }
 
             if (!isTriggered)
@@ -303,8 +311,7 @@ namespace welvaNor
             string layer = LayerMask.LayerToName(this.gameObject.layer);
             collidedWithTriggerObj = other;
 
-            if (collidedWithTriggerObj.name == "Inventory" || collidedWithTriggerObj.name == "Feet" || collidedWithTriggerObj.name == "Knee")
-                playerIsCollider = true;
+            playerIsCollider = collidedWithTriggerObj.name == "Inventory" || collidedWithTriggerObj.name == "Feet" || collidedWithTriggerObj.name == "Knee";
 
             if (layer == "FeetOnly" || layer == "HandOnly")
                 playerOnlyAllowed = true;
@@ -323,8 +330,7 @@ namespace welvaNor
                 return;
             }
 
-            // The unique-activator name check happens only on exit and only guards the cancel
-            // below; entry does not check it.
+            // As on entry, only the unique activator may cancel.
             if (uniqueActivatorOnly == true && uniqueActivatorObj != null)
             {
                 if (uniqueActivatorObj.name != collidedWithTriggerObj.name)
@@ -336,9 +342,8 @@ namespace welvaNor
 
             if (cancelTriggerDelayedActionOnExit == true)
             {
-                // Cancels every pending Invoke on this component, both a delayed HandleTrigger and
-                // a scheduled TriggerReset.
-                CancelInvoke();
+                // Cancels only a delayed HandleTrigger; a scheduled TriggerReset still re-arms.
+                CancelInvoke("HandleTrigger");
 
                 // Re-arms only if the teleport has not fired yet, so a completed activation is not
                 // undone by leaving.

@@ -156,9 +156,9 @@ namespace UnityEngine
             invokes.Insert(index < 0 ? invokes.Count : index, (due, this, methodName));
         }
 
-        public void CancelInvoke()
+        public void CancelInvoke(string methodName)
         {
-            invokes.RemoveAll(invoke => invoke.behaviour == this);
+            invokes.RemoveAll(invoke => invoke.behaviour == this && invoke.methodName == methodName);
         }
 
         /// <summary>The host's clock: moves time on by seconds and runs the Invokes that fall due, in time order.</summary>
