@@ -111,7 +111,7 @@ public class ZoneTests : IDisposable
     }
 
     [Fact]
-    public void PlayerOnlyZoneTakesOnlyThePlayer()
+    public void LayerRules()
     {
         Build("FeetOnly", "triggerRepeatDelay=0");
         Enter("Head");
@@ -120,11 +120,7 @@ public class ZoneTests : IDisposable
         Assert.True(Moved());
         Enter("Head");
         Assert.False(Moved());
-    }
 
-    [Fact]
-    public void EnemyOnlyZoneIgnoresThePlayer()
-    {
         Build("EnemyColliders", "triggerRepeatDelay=0");
         Enter("Feet");
         Assert.False(Moved());
