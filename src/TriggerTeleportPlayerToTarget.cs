@@ -79,12 +79,12 @@ namespace welvaNor
             UnityEngine.Random.InitState((int)DateTime.Now.Ticks);
             RFX4_TransformMotion _rfx4TransformMotion = GetComponent<RFX4_TransformMotion>();
             // The transform-motion component holds the configuration: slot 0 is the first
-            // destination and slot 1 is the second; both slots must exist or indexing throws.
+            // destination and slot 1, which may be missing or empty, is the second.
             teleportTarget = _rfx4TransformMotion.EffectsOnCollision[0].transform;
-            teleportTargetTheSecond = _rfx4TransformMotion.EffectsOnCollision[1].transform;
+            teleportTargetTheSecond = _rfx4TransformMotion.EffectsOnCollision.Count > 1 ? _rfx4TransformMotion.EffectsOnCollision[1]?.transform : null;
 
             // Setup unique activator object
-            if (uniqueActivatorOnly == true && _rfx4TransformMotion.EffectsOnCollision[1] != null)
+            if (uniqueActivatorOnly == true && _rfx4TransformMotion.EffectsOnCollision.Count > 1 && _rfx4TransformMotion.EffectsOnCollision[1] != null)
             {
                 // Slot 1 serves both as the second destination and as the unique activator, so
                 // enabling uniqueActivatorOnly ties the two together.
@@ -134,8 +134,7 @@ namespace welvaNor
                 }
             }
 
-            // The rig is looked up once here; if the hands do not exist yet, rigManager stays null
-            // and a later teleport has no rig to move.
+            // If the hands do not exist yet, the rig is looked up at the first teleport instead.
             if (ModThatIsNotMod.Player.handsExist)
             {
                 rigManager = ModThatIsNotMod.Player.GetRigManager().GetComponent<RigManager>();
@@ -213,6 +212,10 @@ namespace welvaNor
 
         private void TeleportPlayerToTarget()
         {
+            if (rigManager == null)
+            {
+                rigManager = ModThatIsNotMod.Player.GetRigManager().GetComponent<RigManager>();
+            }
 
             if (teleportTarget)
             {

@@ -19,6 +19,7 @@ public class ZoneTests : IDisposable
     readonly GameObject second = new GameObject("Second");
     readonly StringWriter log = new StringWriter();
     GameObject zone;
+    GameObject[] slots;
 
     public ZoneTests()
     {
@@ -40,7 +41,7 @@ public class ZoneTests : IDisposable
     {
         zone = new GameObject("Zone") { layer = LayerMask.NameToLayer(layer) };
         zone.AddComponent<BoxCollider>().isTrigger = true;
-        zone.AddComponent<RFX4_TransformMotion>().EffectsOnCollision.AddRange(new[] { first, second });
+        zone.AddComponent<RFX4_TransformMotion>().EffectsOnCollision.AddRange(slots ?? new[] { first, second });
         CustomMonoBehaviourHandler.SavedFieldValues[zone] = settings.Select(s => s.Split('=')).ToDictionary(p => p[0], p => p[1]);
         TriggerTeleportPlayerToTarget trigger = zone.AddComponent<TriggerTeleportPlayerToTarget>();
         zone.SendMessage("Start");
@@ -65,6 +66,14 @@ public class ZoneTests : IDisposable
         Build("Default");
         Enter("Feet");
         Assert.Contains(rig.transform.position, new[] { first.transform.position, second.transform.position });
+
+        // The rig appears after the zone starts.
+        Object.Destroy(rig.GetComponent<RigManager>());
+        Build("Default");
+        rig.AddComponent<RigManager>();
+        Moved();
+        Enter("Feet");
+        Assert.True(Moved());
     }
 
     [Fact]
@@ -95,6 +104,16 @@ public class ZoneTests : IDisposable
         Object.Destroy(second);
         for (int i = 0; i < 8; i++)
         {
+            Enter("Feet");
+            Assert.Equal(first.transform.position, rig.transform.position);
+        }
+
+        // The map fills one slot, or leaves the second empty.
+        foreach (GameObject[] oneTarget in new[] { new[] { first }, new[] { first, null } })
+        {
+            slots = oneTarget;
+            Build("Default", "uniqueActivatorOnly=true");
+            Moved();
             Enter("Feet");
             Assert.Equal(first.transform.position, rig.transform.position);
         }
